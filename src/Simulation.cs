@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no logic; the cycle is driven elsewhere.
+/// </summary>
+public class Simulation : MonoBehaviour
+{	
+	void Start()
+	{
+	}
+}

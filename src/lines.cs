@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class Shape {
+	public Color col;
+	public Shape(Color _col) {
+		this.col=_col;
+	}
+}
+
+/// <summary>
+/// Segment from p1 to p2, carrying the colour held by Shape.
+/// </summary>
+public class Line: Shape{
+	public Vector3 p1;
+	public Vector3 p2;
+	public Line(Vector3 _p1, Vector3 _p2,Color _col): base(_col){
+		this.p1 = _p1;
+		this.p2 = _p2;
+	}
+}
