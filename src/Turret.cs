@@ -107,7 +107,7 @@ public class Turret : glxAgent, Idle.Functions, Repel.SourceFunctions {
 		}
 		
 		//for each agent of the game we check that the agent is in one of this two lists.
-		Agent[] activeAgents = place.AllAgents();
+		Agent[] activeAgents = place.AllAgents().ToArray();
 		for(int i = 0 ; i < activeAgents.Length ; i++){
 			float distance = Vector3.SqrMagnitude(activeAgents[i].transform.position - transform.position) ;
 			if(detected.Contains(activeAgents[i])){

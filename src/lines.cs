@@ -1,12 +1,5 @@
 using UnityEngine;
 
-public class Shape {
-	public Color col;
-	public Shape(Color _col) {
-		this.col=_col;
-	}
-}
-
 /// <summary>
 /// Segment from p1 to p2, carrying the colour held by Shape.
 /// </summary>
