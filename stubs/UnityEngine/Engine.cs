@@ -162,7 +162,7 @@ namespace UnityEngine
 		static void Report(Exception e)
 		{
 			Host.Errors.Add(e);
-			Console.WriteLine(e.GetType().FullName + ": " + e.Message + "\n" + e.StackTrace);
+			Console.WriteLine(e.GetType().FullName + ": " + e.Message + "\n" + e.StackTrace.Split("\n   at InvokeStub_")[0]);
 		}
 
 		internal static void AwakeIfReady(GameObject go)
@@ -270,6 +270,7 @@ namespace UnityEngine
 		internal static void Destroy(Object obj, float delay)
 		{
 			if (!ReferenceEquals(obj, null)) toDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+
 		}
 
 		static void DestroyDue()
@@ -290,13 +291,15 @@ namespace UnityEngine
 			if (ReferenceEquals(obj, null) || obj.destroyed) return;
 			GameObject go = obj as GameObject;
 			if (go != null) {
+				go.destroyed = true;
 				foreach (Transform child in go.transform) DestroyNow(child.gameObject);
-				foreach (Component c in go.components.ToArray()) DestroyNow(c);
+				foreach (Component c in go.components.ToArray())
+					if (c is Transform) c.destroyed = true;
+					else DestroyNow(c);
 				go.transform.SetParentKeepingLocal(null);
 				objects.Remove(go);
 			} else if (obj is Transform) {
 				DestroyNow(((Transform)obj).gameObject);
-				return;
 			} else if (obj is Component) {
 				Component c = (Component)obj;
 				if (c is MonoBehaviour && ((MonoBehaviour)c).awoken) Send((MonoBehaviour)c, "OnDestroy");
