@@ -37,6 +37,9 @@ public abstract class Agent : MonoBehaviour
 		
 		candidates = SelectCandidates(place.GetInteractionsFor(this));
 		
+		Counter counter = place.GetComponent<Counter>();
+		if (counter != null) counter.IODAUpdatesCnt++;
+		
 		if (candidates.Count != 0) {		
 			// Uniform choice among the candidates of the single highest priority level that
 			// produced any.
@@ -101,8 +104,7 @@ public abstract class Agent : MonoBehaviour
 			// on trie en random à l'intérieur d'une même priorité
 			for (int i = evaluate.Count - 1 ; i > 0 ; i--)
 			{
-				// Same exclusive-bound shuffle as ShuffleAgents.
-				int j = UnityEngine.Random.Range(0, i);
+				int j = UnityEngine.Random.Range(0, i + 1);
 				Assignation tmp = evaluate[i];
 				evaluate[i] = evaluate[j];
 				evaluate[j] = tmp;

@@ -29,12 +29,13 @@ public class Cruiser : glxAgent, SpawnChaser.Functions
 	{
 		GState = GizmosState.spawnChaser;
 
-		// The counter is raised by the full group up front, even if the zone holds fewer slots.
-		place.GetCounterOf(fighterPrefab.GetType()).number += nbOfShipsToLaunch;
-		// Slots are regenerated each launch before random positions are drawn from them.
+		// Slots are regenerated each launch before random positions are drawn from them; only the
+		// ships the zone holds are launched, and the counter is raised by those.
 		spawningZone.GenerateGridSlotsPositions();
-		for (int i = 0; i < nbOfShipsToLaunch; ++i)
+		int launched = 0;
+		for (; launched < nbOfShipsToLaunch && spawningZone.CheckGrid(launched + 1); ++launched)
 			place.AddAgent(fighterPrefab, transform.TransformPoint(spawningZone.GetRandomPositionOnGrid ()), Quaternion.LookRotation(place.GetBattlePosition() - transform.position));
+		place.GetCounterOf(fighterPrefab.GetType()).number += launched;
 		// Agents are activated before CommitChanges, which must run last to close this batch.
 		foreach(Agent agent in place.AddedAgents())
 			agent.Activate();
@@ -45,7 +46,7 @@ public class Cruiser : glxAgent, SpawnChaser.Functions
 	{
 		base.Awake ();
 		name = "Cruiser" + serial++;
-		// Only a warning; launching still goes ahead with fewer slots than ships.
+		// Only a warning; launching still goes ahead with the slots there are.
 		if (!spawningZone.CheckGrid(nbOfShipsToLaunch))
 			Debug.Log("The spawning zone of " + name + " is too small, not all the ship are going to be set.");
 	}

@@ -240,9 +240,7 @@ public class Environment : MonoBehaviour
 	public void ShuffleAgents()
 	{
 		for (int i = activeAgents.Count - 1 ; i > 0 ; i--) {
-			// Range with ints excludes the upper bound, so j never equals i and an element never
-			// stays in place; the result is not a uniform shuffle.
-			int j = UnityEngine.Random.Range(0, i);
+			int j = UnityEngine.Random.Range(0, i + 1);
 			Agent tmp = activeAgents[i];
 			activeAgents[i] = activeAgents[j];
 			activeAgents[j] = tmp;

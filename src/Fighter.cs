@@ -391,7 +391,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 	bool Join.SourceFunctions.CanSourceDo (Agent _target)
 	{
 		bool squadDefined = (squad == null);
-		bool positionOk = 57.29578f * Mathf.Acos (Vector3.Dot(((Fighter)_target).transform.forward, transform.forward)) < 90;
+		bool positionOk = 57.29578f * Mathf.Acos (Vector3.Dot(_target.transform.forward, transform.forward)) < 90;
 		return squadDefined && positionOk;
 	}
 

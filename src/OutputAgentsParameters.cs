@@ -48,10 +48,10 @@ public class OutputAgentsParameters : MonoBehaviour
 		// Picks the first unused suffix, so runs never overwrite: with parameters0 and parameters1
 		// present this creates parameters2.
 		int count = 0;
-		while (File.Exists(directory+"\\"+fileName+count))
+		while (File.Exists(Path.Combine(directory, fileName+count)))
 			count++;
 			
-		FileStream fs = File.Create(directory+"\\"+fileName+count);
+		FileStream fs = File.Create(Path.Combine(directory, fileName+count));
 		
 		return new StreamWriter(fs);
 	}

@@ -56,10 +56,10 @@ public class OutputAgentsPositions : MonoBehaviour
 		int count = 0;
 		// The first free numbered name is chosen, e.g. positions3 when positions0 to positions2
 		// exist.
-		while (File.Exists(directory+"\\"+fileName+count))
+		while (File.Exists(Path.Combine(directory, fileName+count)))
 			count++;
 			
-		FileStream fs = File.Create(directory+"\\"+fileName+count);
+		FileStream fs = File.Create(Path.Combine(directory, fileName+count));
 		
 		return new StreamWriter(fs);
 	}

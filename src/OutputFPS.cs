@@ -59,10 +59,10 @@ public class OutputFPS : MonoBehaviour
 		}
 		
 		int count = 0;
-		while (File.Exists(directory+"\\"+fileName+count))
+		while (File.Exists(Path.Combine(directory, fileName+count)))
 			count++;
 			
-		FileStream fs = File.Create(directory+"\\"+fileName+count);
+		FileStream fs = File.Create(Path.Combine(directory, fileName+count));
 		
 		return new StreamWriter(fs);
 	}

@@ -54,10 +54,12 @@ public class SimulationEngine : MonoBehaviour {
 		world.AddAgent(fregatePrefab, new Vector3(2221, -730, 22252), Quaternion.Euler(0, 132, 0));
 		world.AddAgent(fregatePrefab, new Vector3(459, -1644, 22187), Quaternion.Euler(0, 132, 0));
 		
-		// Every Agent found in the scene is registered and given the environment. This includes
-		// the cruisers, the fregates and any agents placed in the scene by hand.
+		// Every other Agent found in the scene is registered and given the environment: the
+		// turrets and any agents placed in the scene by hand. The cruisers and fregates are
+		// already queued.
 		UnityEngine.Object[] agents = FindObjectsOfType(typeof(Agent));
 		for(int i=0; i < agents.Length; i++){
+			if (world.AddedAgents().Contains((Agent) agents[i])) continue;
 			world.AddedAgents().Add((Agent) agents[i]);
 			((Agent) agents[i]).SetEnv(world);
 		}
@@ -91,8 +93,8 @@ public class SimulationEngine : MonoBehaviour {
 			if (!sz.CheckGrid(families[i].number)) {
 				Debug.Log ("The spawning zone " + i + " is too small, not all the ship are going to be set.");
 			}
-			// Even when CheckGrid fails, all `number` ships are still requested from the grid.
-			for (int n = 0; n < families[i].number; ++n) {
+			// Only the ships the grid holds are set.
+			for (int n = 0; n < families[i].number && sz.CheckGrid(n + 1); ++n) {
 				Vector3 newPos = sz.GetRandomPositionOnGrid();
 				world.AddAgent (families[i].family, Vect4to3(sz.transformMatrix * Vect3to4(newPos)), Quaternion.LookRotation(barycenter - sz.position));
 			}

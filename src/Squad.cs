@@ -353,5 +353,7 @@ public class Squad : glxAgent, Join.TargetFunctions, Merge.SourceFunctions, GoBa
 	
 	public void Reorganize()
 	{
+		for(int i = 0 ; i < members.Count ; i++)
+			members[i].numberInSquad = i ;
 	}
 }
