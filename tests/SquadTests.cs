@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SquadTests
+{
+	// The first fighter creates a squad through its interaction; the others join it.
+	static Squad Form(List<WhiteFighter> fighters)
+	{
+		CreateSquad.GetInstance().Perform(fighters[0], fighters[1]);
+		Squad squad = fighters[0].squad;
+		foreach (WhiteFighter f in fighters.Skip(1)) {
+			Assert.True(Join.GetInstance().Eval(f, squad));
+			Join.GetInstance().Perform(f, squad);
+		}
+		return squad;
+	}
+
+	[Fact]
+	public void WhiteFightersCreateJoinAndFollowSquads()
+	{
+		Environment env = Game.SetUp();
+		int mostSquads = 0;
+		Assert.True(Game.RunUntil(() => {
+			mostSquads = Math.Max(mostSquads, env.NbWhiteSquad);
+			return Game.Live<WhiteSquad>().Any(s => s.members.Count >= 2 && s.members.All(m => m.squad == s));
+		}, 5000));
+
+		Assert.InRange(mostSquads, 1, 2);
+		WhiteSquad squad = Game.Live<WhiteSquad>().First(s => s.members.Count >= 2);
+		Game.Run(100);
+		Assert.All(squad.members, m => Assert.True(Vector3.Distance(m.transform.position, squad.GetDesiredPositionFor(m.numberInSquad)) < 500));
+		Game.NoErrors();
+	}
+
+	[Fact]
+	public void ASquadThatLosesAMemberClosesItsFormation()
+	{
+		Game.SetUp();
+		List<WhiteFighter> fighters = Game.Live<WhiteFighter>().Take(4).ToList();
+		Squad squad = Form(fighters);
+		Assert.Equal(new[] { 0, 1, 2, 3 }, squad.members.Select(m => m.numberInSquad));
+
+		UnityEngine.Object.Instantiate(fighters[1].laser, fighters[1].transform.position, fighters[1].transform.rotation);
+		Game.Run(2);
+		Assert.Equal(new[] { fighters[0], fighters[2], fighters[3] }, squad.members);
+		Assert.Equal(new[] { 0, 1, 2 }, squad.members.Select(m => m.numberInSquad));
+		Assert.False(fighters[1].IsOperative());
+		Game.NoErrors();
+	}
+
+	[Fact]
+	public void AMergeTakesOnlyWhatTheLargerSquadHasRoomFor()
+	{
+		Game.SetUp();
+		List<WhiteFighter> fighters = Game.Live<WhiteFighter>().Take(7).ToList();
+		Squad larger = Form(fighters.Take(4).ToList());
+		Squad smaller = Form(fighters.Skip(4).ToList());
+		Interaction merge = Merge.GetInstance();
+		Assert.False(merge.Eval(smaller, larger));
+		Assert.True(merge.Eval(larger, smaller));
+
+		merge.Perform(larger, smaller);
+		Assert.Equal(5, larger.members.Count);
+		Assert.Equal(fighters[4], larger.members[4]);
+		Assert.Same(larger, fighters[4].squad);
+		Assert.Equal(new[] { fighters[5], fighters[6] }, smaller.members);
+		Assert.Equal(new[] { 0, 1 }, smaller.members.Select(m => m.numberInSquad));
+		Assert.False(merge.Eval(larger, smaller));
+		Assert.False(Join.GetInstance().Eval(fighters[0], larger));
+		Game.NoErrors();
+	}
+
+	[Fact]
+	public void ASquadHeadsToBattleTracksAFregateOrdersFireAndDissolves()
+	{
+		Environment env = Game.SetUp();
+		List<WhiteFighter> fighters = Game.Live<WhiteFighter>().Take(5).ToList();
+		Squad squad = Form(fighters);
+		Assert.False(GoBattle.GetInstance().Eval(squad, null));
+		Fregate fregate = Game.Live<Fregate>().First();
+		Assert.True(Track.GetInstance().Eval(squad, fregate));
+		Track.GetInstance().Perform(squad, fregate);
+		squad.transform.position = fregate.transform.position - squad.transform.forward * 1500;
+		Assert.True(Game.RunUntil(() => fighters.Any(f => f.readyToFire) || Game.Find<LaserController>().Any(l => fighters.Any(f => f.name == l.Owner)), 50));
+
+		Dissolve.GetInstance().Perform(squad, null);
+		Assert.False(squad.IsOperative());
+		Assert.All(fighters, f => Assert.Null(f.squad));
+		Assert.Equal(0, env.NbWhiteSquad);
+		Game.NoErrors();
+	}
+}
