@@ -181,7 +181,7 @@ public class InterfaceTests
 	{
 		Environment env = Game.SetUp();
 		Game.Run(200);
-		int agents = env.AllAgents().Count;
+		int agents = env.AllAgents().Distinct().Count();
 		Application.Quit();
 
 		string parameters = Read("parameters0");

@@ -92,4 +92,22 @@ public class SquadTests
 		Assert.Equal(0, env.NbWhiteSquad);
 		Game.NoErrors();
 	}
+
+	[Fact]
+	public void ABlackSquadPlacedByHandGathersBlackFighters()
+	{
+		Environment env = Game.Start();
+		GameObject placed = new GameObject("placed by hand");
+		placed.transform.position = new Vector3(0, 0, 20000);
+		placed.transform.rotation = Quaternion.Euler(0, 180, 0);
+		BlackSquad squad = placed.AddComponent<BlackSquad>();
+		squad.type = glxAgent.glxFamily.squad;
+		squad.enabled = false;
+		Assert.True(Game.RunUntil(() => env.AllAgents().Contains(squad), 400));
+		squad.enabled = true;
+
+		Assert.True(Game.RunUntil(() => squad.members.Count >= 2, 600));
+		Assert.All(squad.members, m => Assert.Same(squad, m.squad));
+		Game.NoErrors();
+	}
 }
