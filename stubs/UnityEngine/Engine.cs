@@ -27,7 +27,7 @@ namespace UnityEngine
 		static HashSet<KeyCode> releaseLater = new HashSet<KeyCode>();
 		static Vector2? pendingClick;
 
-		public static float frameStep = 0.02f;
+		const float frameStep = 0.02f;
 		public static List<Exception> Errors = new List<Exception>();
 
 		public static bool HasQuit { get { return Engine.quit; } }

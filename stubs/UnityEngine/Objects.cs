@@ -60,8 +60,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -88,8 +86,6 @@ namespace UnityEngine
 				return !t.gameObject.isPrefab && !destroyed;
 			}
 		}
-
-		public bool activeSelf { get { return active; } }
 
 		public bool activeInHierarchy
 		{
