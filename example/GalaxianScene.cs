@@ -152,7 +152,7 @@ public static class GalaxianScene
 		simulation.families = new SimulationEngine.Families[] {
 			new SimulationEngine.Families { family = blackFighter, number = 20 },
 			new SimulationEngine.Families { family = whiteFighter, number = 20 } };
-		simulation.spawningZones = new SpawningZone[] { Zone(new Vector3(0, 0, 20000)), Zone(new Vector3(0, 0, 7000)) };
+		simulation.spawningZones = new SpawningZone[] { Zone(new Vector3(0, 0, 21500)), Zone(new Vector3(0, 0, 5500)) };
 		simulation.blackCruiserPrefab = blackCruiser;
 		simulation.whiteCruiserPrefab = whiteCruiser;
 		simulation.fregatePrefab = fregateAgent;

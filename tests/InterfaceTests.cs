@@ -31,7 +31,8 @@ public class InterfaceTests
 	public void KeysShowStatesTargetsAndNeighboursPauseAndCycleTheGizmoMode()
 	{
 		Environment env = Game.SetUp();
-		Game.Run(300);
+		Game.Run(30);
+		Assert.True(Game.RunUntil(() => Game.Live<Fighter>().Any(f => f.GState != glxAgent.GizmosState.none), 1000));
 		Assert.Equal(0, Host.GLSegments);
 		Press(KeyCode.S);
 		Assert.True(env.DisplayStates);

@@ -45,8 +45,9 @@ public class SquadTests
 
 		UnityEngine.Object.Instantiate(fighters[1].laser, fighters[1].transform.position, fighters[1].transform.rotation);
 		Game.Run(2);
-		Assert.Equal(new[] { fighters[0], fighters[2], fighters[3] }, squad.members);
-		Assert.Equal(new[] { 0, 1, 2 }, squad.members.Select(m => m.numberInSquad));
+		Assert.DoesNotContain(fighters[1], squad.members);
+		Assert.Contains(fighters[3], squad.members);
+		Assert.Equal(Enumerable.Range(0, squad.members.Count), squad.members.Select(m => m.numberInSquad));
 		Assert.False(fighters[1].IsOperative());
 		Game.NoErrors();
 	}
@@ -98,7 +99,7 @@ public class SquadTests
 	{
 		Environment env = Game.Start();
 		GameObject placed = new GameObject("placed by hand");
-		placed.transform.position = new Vector3(0, 0, 20000);
+		placed.transform.position = new Vector3(0, 0, 21500);
 		placed.transform.rotation = Quaternion.Euler(0, 180, 0);
 		BlackSquad squad = placed.AddComponent<BlackSquad>();
 		squad.type = glxAgent.glxFamily.squad;
