@@ -87,7 +87,7 @@ namespace UnityEngine
 			}
 		}
 
-		public bool activeInHierarchy
+		internal bool activeInHierarchy
 		{
 			get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
@@ -135,12 +135,6 @@ namespace UnityEngine
 			Attach(c);
 			Engine.AwakeIfReady(this);
 			return c;
-		}
-
-		public void SetActive(bool value)
-		{
-			active = value;
-			if (value) Engine.AwakeIfReady(this);
 		}
 
 		public void SetActiveRecursively(bool value)
