@@ -285,8 +285,8 @@ public class Squad : glxAgent, Join.TargetFunctions, Merge.SourceFunctions, GoBa
 		Vector2 flatTarget = new Vector2 (goal.x, goal.y);
 			flatTarget.Normalize ();
 		// This angle is the target's sideways offset in the x/y plane; a target straight up gives
-		// 0 and one to the right gives -90.
-		float yawAngle = -57.29578f * Mathf.Asin(Vector2.Dot(Vector2.right, flatTarget));
+		// 0 and one to the right gives 90.
+		float yawAngle = 57.29578f * Mathf.Asin(Vector2.Dot(Vector2.right, flatTarget));
 		float rollAngle = 0;
 		if (Vector2.Dot (Vector2.up, flatTarget) > 0) {
 			rollAngle = -yawAngle;
@@ -295,7 +295,7 @@ public class Squad : glxAgent, Join.TargetFunctions, Merge.SourceFunctions, GoBa
 		} 
 		else {
 			// For targets below the squad the roll is mirrored to the far side; for example a yaw
-			// of -30 gives a roll of 150.
+			// of 30 gives a roll of -150.
 			rollAngle = -Mathf.Sign(yawAngle) * (180-Mathf.Abs(yawAngle));
 			transform.Rotate (0, 0, Mathf.Min (rollAngle, steadyThreshold) * rollScale * Time.deltaTime);
 		}

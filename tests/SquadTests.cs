@@ -81,11 +81,15 @@ public class SquadTests
 		List<WhiteFighter> fighters = Game.Live<WhiteFighter>().Take(5).ToList();
 		Squad squad = Form(fighters);
 		Assert.False(GoBattle.GetInstance().Eval(squad, null));
-		Fregate fregate = Game.Live<Fregate>().First();
-		Assert.True(Track.GetInstance().Eval(squad, fregate));
-		Track.GetInstance().Perform(squad, fregate);
-		squad.transform.position = fregate.transform.position - squad.transform.forward * 1500;
-		Assert.True(Game.RunUntil(() => fighters.Any(f => f.readyToFire) || Game.Find<LaserController>().Any(l => fighters.Any(f => f.name == l.Owner)), 50));
+		// The squad and its members start 4000 units to the left of a fregate, heading past it; the
+		// squad picks a fregate and flies within range by itself.
+		Vector3 shift = Game.Live<Fregate>().First().transform.position + new Vector3(-4000, 0, -1000) - squad.transform.position;
+		foreach (Transform t in fighters.Select(f => f.transform).Append(squad.transform)) {
+			t.position += shift;
+			t.rotation = Quaternion.identity;
+		}
+		Assert.True(Game.RunUntil(() => fighters.Any(f => f.readyToFire) &&
+			Game.Live<Fregate>().Any(f => Vector3.Distance(f.transform.position, squad.transform.position) < squad.range), 1000));
 
 		Dissolve.GetInstance().Perform(squad, null);
 		Assert.False(squad.IsOperative());
