@@ -24,18 +24,23 @@ public static class Program
 		while (!Host.HasQuit && (line = Console.ReadLine()) != null) {
 			string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0) continue;
-			switch (words[0]) {
-				case "run":
-					for (int n = int.Parse(words[1]); n > 0 && !Host.HasQuit; n--) Host.Frame();
-					Console.WriteLine(Status());
-					break;
-				case "key": Host.Key(Enum.Parse<KeyCode>(words[1])); break;
-				case "hold": Host.Hold(Enum.Parse<KeyCode>(words[1])); break;
-				case "release": Host.Release(Enum.Parse<KeyCode>(words[1])); break;
-				case "click": Host.Click(float.Parse(words[1]), float.Parse(words[2])); break;
-				case "gui": foreach (string record in Host.GuiRecords) Console.WriteLine(record); break;
-				case "quit": Application.Quit(); break;
-				default: Console.WriteLine("unknown command: " + line); break;
+			// A command whose key or numbers can't be read is answered as an unknown one.
+			try {
+				switch (words[0]) {
+					case "run":
+						for (int n = int.Parse(words[1]); n > 0 && !Host.HasQuit; n--) Host.Frame();
+						Console.WriteLine(Status());
+						break;
+					case "key": Host.Key(Enum.Parse<KeyCode>(words[1])); break;
+					case "hold": Host.Hold(Enum.Parse<KeyCode>(words[1])); break;
+					case "release": Host.Release(Enum.Parse<KeyCode>(words[1])); break;
+					case "click": Host.Click(float.Parse(words[1]), float.Parse(words[2])); break;
+					case "gui": foreach (string record in Host.GuiRecords) Console.WriteLine(record); break;
+					case "quit": Application.Quit(); break;
+					default: Console.WriteLine("unknown command: " + line); break;
+				}
+			} catch (Exception e) when (e is ArgumentException || e is FormatException || e is OverflowException || e is IndexOutOfRangeException) {
+				Console.WriteLine("unknown command: " + line);
 			}
 		}
 		if (!Host.HasQuit) Application.Quit();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -217,5 +218,23 @@ public class InterfaceTests
 		string[] words = line.Split(' ');
 		Assert.Equal(300, int.Parse(words[0]) + int.Parse(words[2]));
 		Assert.EndsWith("spheres in 0 seconds.", line.TrimEnd());
+	}
+
+	[Fact]
+	public void TheStartAnswersACommandItCannotReadAndGoesOnToQuit()
+	{
+		string outputs = Path.Combine(Path.GetTempPath(), "galaxian-tests-" + Guid.NewGuid().ToString("N"));
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "example.dll"), "--out", outputs });
+		start.RedirectStandardInput = start.RedirectStandardOutput = true;
+		Process example = Process.Start(start);
+		example.StandardInput.Write("key x\nrun ten\nclick 10\nrun 1\n");
+		example.StandardInput.Close();
+		string[] lines = example.StandardOutput.ReadToEnd().Split('\n', StringSplitOptions.RemoveEmptyEntries);
+		example.WaitForExit();
+
+		Assert.Equal(new[] { "unknown command: key x", "unknown command: run ten", "unknown command: click 10" }, lines.Where(l => l.StartsWith("unknown")));
+		Assert.StartsWith("t=0.02 |", lines.Last());
+		Assert.Equal(0, example.ExitCode);
+		Assert.StartsWith("Duration in seconds", File.ReadAllLines(Path.Combine(outputs, "framerate0")).Last());
 	}
 }
