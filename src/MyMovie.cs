@@ -62,9 +62,10 @@ public class MyMovie : MonoBehaviour
     /// <param name="name">Name of the movie</param>
     /// <returns></returns>
     private IEnumerator Load(string name) {
-        // Reads every file in the folder named after the movie whose path contains the name; they
-        // play in the order GetFiles returns them.
+        // Reads the PNG files in the folder named after the movie whose file name contains the
+        // name; they play in the order of their names.
         string[] fileNames = Directory.GetFiles(Application.dataPath + "/" + name);
+        Array.Sort(fileNames, StringComparer.Ordinal);
 
         int[] selectedIndex = new int[fileNames.Length];
         selectedIndex.Initialize();
@@ -72,7 +73,7 @@ public class MyMovie : MonoBehaviour
 
         for (int i = 0; i < fileNames.Length; i++)
         {
-            if (fileNames[i].Contains(name))
+            if (Path.GetFileName(fileNames[i]).Contains(name) && fileNames[i].EndsWith(".png"))
             {
                 selectedIndex[cntIndex++] = i;
             }
@@ -95,8 +96,8 @@ public class MyMovie : MonoBehaviour
         }
 
         nbFrames = cntIndex;
-        // Assumes 30 frames per second; 300 frames give a 10 s Duration.
-        duration = cntIndex / frameRate;
+        // One frame a physics step; 300 frames give a 6 s Duration at 0.02 s a step.
+        duration = cntIndex * Time.fixedDeltaTime;
 
         // An empty folder leaves assets empty and this indexing throws, so IsLoaded never becomes
         // true.
@@ -107,12 +108,11 @@ public class MyMovie : MonoBehaviour
 
     public void Play()
     {
-        StartCoroutine(SwitchFrames());
-
-        // The flag is cleared after the coroutine starts; the coroutine only checks it after its
-        // first frame step, so an earlier stop is not lost.
+        // Set before the coroutine starts, as it runs its first step at once and may end there.
         stopSignal = false;
         isPlaying = true;
+
+        StartCoroutine(SwitchFrames());
     }
 
     public void Stop()
@@ -138,8 +138,7 @@ public class MyMovie : MonoBehaviour
                 break;
             }
 
-            // Steps on the physics rate, so the real frame rate follows the fixed timestep, not
-            // frameRate.
+            // Steps on the physics rate, which Duration follows.
             yield return new WaitForFixedUpdate();
         }
 

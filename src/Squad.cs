@@ -11,7 +11,6 @@ public class Squad : glxAgent, Join.TargetFunctions, Merge.SourceFunctions, GoBa
 	protected float lastFire ;
 	public List<Fighter> members;
 	protected bool readyToFire;
-	[HideInInspector]
 	public
 	enum State { tracking, headingToBattle};
 	

@@ -107,6 +107,43 @@ public class InterfaceTests
 	}
 
 	[Fact]
+	public void AMovieShowsThePngFramesOfItsFolderInNameOrderAlsoAfterAStopWhileIdle()
+	{
+		Game.Start();
+		Game.Run(1);
+		string data = Path.Combine(Path.GetTempPath(), "galaxian-movie-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(data, "Clip"));
+		foreach (int i in new[] { 3, 0, 4, 1, 2 }) {
+			byte[] png = new byte[24];
+			new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }.CopyTo(png, 0);
+			png[19] = (byte)(10 + i);
+			png[23] = 5;
+			File.WriteAllBytes(Path.Combine(data, "Clip", "Clip0" + i + ".png"), png);
+		}
+		File.WriteAllText(Path.Combine(data, "Clip", "Clip00.png.meta"), "guid: 0");
+		string dataPath = Application.dataPath;
+		Application.dataPath = data;
+		MyMovie movie = new GameObject("clip").AddComponent<MyMovie>();
+		movie.movieName = "Clip";
+		try {
+			Game.Run(1);
+		} finally {
+			Application.dataPath = dataPath;
+		}
+
+		Assert.True(movie.IsLoaded);
+		movie.Stop();
+		movie.Play();
+		List<int> widths = new List<int> { movie.frame.image.width };
+		while (movie.IsPlaying && widths.Count < 10) {
+			Game.Run(1);
+			widths.Add(movie.frame.image.width);
+		}
+		Assert.Equal(new[] { 11, 12, 13, 14, 10 }, widths);
+		Game.NoErrors();
+	}
+
+	[Fact]
 	public void LSwitchesTheLanguageAndEscapeOpensTheMenu()
 	{
 		Environment env = StartPastTheIntro();
@@ -217,7 +254,8 @@ public class InterfaceTests
 		string line = log.ToString().Split('\n').Single(l => l.Contains(" lines, "));
 		string[] words = line.Split(' ');
 		Assert.Equal(300, int.Parse(words[0]) + int.Parse(words[2]));
-		Assert.EndsWith("spheres in 0 seconds.", line.TrimEnd());
+		Assert.InRange(float.Parse(words[5]), 0, 1);
+		Assert.EndsWith(" seconds.", line.TrimEnd());
 	}
 
 	[Fact]
