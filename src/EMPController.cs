@@ -46,9 +46,8 @@ public class EMPController : Missile {
 
 	void Update ()
 	{
-		// The squared length of a uniform scale s is 3s², so this tests against (2·maxRadius)³
-		// rather than a plain radius.
-		if (Vector3.SqrMagnitude (transform.localScale) < Mathf.Pow(maxRadius*2, 3))
+		// The squared length of the scale is tested against the squared diameter, 2·maxRadius.
+		if (Vector3.SqrMagnitude (transform.localScale) < Mathf.Pow(maxRadius*2, 2))
 						transform.localScale += Vector3.one * growthSpeed * Time.deltaTime;
 		else
 						transform.Translate (0, 0, speed * Time.deltaTime);

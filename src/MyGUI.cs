@@ -338,8 +338,10 @@ public class MyGUI : MonoBehaviour {
             yield return new WaitForEndOfFrame();
         }
 
-        if (www.texture != null) {
-            content.image = www.texture;
+        // Each read of www.texture makes a new texture, so it is read once.
+        Texture2D texture = www.texture;
+        if (texture != null) {
+            content.image = texture;
         }        
     }
 

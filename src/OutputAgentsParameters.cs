@@ -33,9 +33,7 @@ public class OutputAgentsParameters : MonoBehaviour
 			}
 		}
 		
-		// The writer is flushed but never closed, so the file handle stays open for the app's
-		// lifetime.
-		stream.Flush();
+		stream.Close();
 	}
 	
 	StreamWriter GetStream()

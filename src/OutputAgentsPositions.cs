@@ -66,11 +66,18 @@ public class OutputAgentsPositions : MonoBehaviour
 	
 	void OnApplicationQuit()
 	{
-		// Only flushed here; rows written since the last flush are lost if the app exits without
-		// this callback.
+		// Flushed here; the writer is closed when the component is destroyed.
 		if (stream != null)
 		{
 			stream.Flush();
+		}
+	}
+	
+	void OnDestroy()
+	{
+		if (stream != null)
+		{
+			stream.Close();
 		}
 	}
 	

@@ -78,4 +78,12 @@ public class OutputFPS : MonoBehaviour
 			stream.Flush();
 		}
 	}
+	
+	void OnDestroy()
+	{
+		if (stream != null)
+		{
+			stream.Close();
+		}
+	}
 }

@@ -31,8 +31,8 @@ public class TestDynamicTyping : MonoBehaviour {
 			}
 		}
 		
-		// Time.time stays the same within one frame, so end minus start is always zero here.
-		start = Time.time;
+		// Real time, as Time.time stays the same within one frame.
+		start = Time.realtimeSinceStartup;
 		
 		foreach (Shape s in table)
 		{
@@ -47,7 +47,7 @@ public class TestDynamicTyping : MonoBehaviour {
 			}
 		}
 		
-		end = Time.time;
+		end = Time.realtimeSinceStartup;
 		
 		Debug.Log(nbOfLines+" lines, "+nbOfSpheres+" spheres in "+(end-start)+" seconds.");
 	}

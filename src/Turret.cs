@@ -79,8 +79,8 @@ public class Turret : glxAgent, Idle.Functions, Repel.SourceFunctions {
 			if (CanAlign(targetInDefaultSpace)) {
 				Align (targetInDefaultSpace);
 				float t = Time.time ;
-				// canFire is set only by a successful Align and cleared on each shot, so every
-				// shot needs a fresh alignment inside the limits.
+				// canFire is set by a successful Align, cleared by a failed one and on each shot, so
+				// every shot needs a fresh alignment inside the limits.
 				if (laserPrefab != null && canFire && t-lastShot > laserDelay) {
 					lastShot = t;
 					canFire = false;
@@ -159,6 +159,8 @@ public class Turret : glxAgent, Idle.Functions, Repel.SourceFunctions {
 			transform.LookAt(target.position) ;
 			canFire = true ;
 		}
+		else
+			canFire = false ;
 		
 	}
 

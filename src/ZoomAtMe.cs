@@ -10,16 +10,19 @@ public class ZoomAtMe : MonoBehaviour {
 		if(obj != null)
 		{
 			zoomer = obj.GetComponent<Zoomer>();
-			// Only zooms when the camera has no target yet, so the first agent keeps focus.
+			// Only zooms when the camera has no target yet, so the first agent keeps focus; the
+			// zoomer is kept only by the agent it follows.
 			if(zoomer != null && zoomer.IsAvailable())
 				zoomer.ZoomOn(transform);
+			else
+				zoomer = null;
 			
 		}
 	}
 	
 	void OnDestroy()
 	{
-		// Clears the target even if another agent took focus, which releases the camera.
+		// Only the followed agent holds the zoomer, so another agent's end leaves the camera be.
 		if(zoomer != null)
 			zoomer.ResetZoom();
 	}

@@ -33,8 +33,8 @@ public class glxAgent : Agent {
 	
 	// Use this for initialization
 	protected void Start () {
-		//state and color associated
-		GState = GizmosState.none ;
+		//state and color associated, set without the display-time gate of GState
+		gState = GizmosState.none ;
 	}
 	
 	// Update is called once per frame

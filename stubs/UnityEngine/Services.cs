@@ -40,6 +40,8 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float fixedDeltaTime { get { return 0.02f; } }
 		public static float timeScale = 1;
+		static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
 	}
 
 	public enum KeyCode { None, Tab, Escape, G, L, N, P, S, T, LeftShift }
