@@ -13,7 +13,6 @@ public class MyMovie : MonoBehaviour
     private WWW[] assets;
 
     public string movieName;
-    private float frameRate = 30;
     private float duration;
 
     private int nbFrames;
