@@ -112,9 +112,8 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 				if((ds.area & (byte) areaFlags.fleeArea) != 0)
 				{
 					float shipAngle;
-					// 57.29578 converts radians to degrees. The dot product of unit forwards gives
-					// the angle between the two headings.
-					shipAngle = 57.29578f * Mathf.Acos(Vector3.Dot(transform.forward, ((Fighter)target).transform.forward));
+					// The dot product of unit forwards gives the angle between the two headings.
+					shipAngle = Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(transform.forward, ((Fighter)target).transform.forward));
 					// The pursuer is in the flee area and flying roughly the same way we are, so
 					// it is chasing us.
 					return shipAngle < fleeAngle;
@@ -148,7 +147,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 
 		Vector3 localTPos = transform.InverseTransformPoint (targetTransform.position);
 
-		float myAngle = 57.29578f * Mathf.Acos(Vector3.Dot(targetTransform.forward , transform.forward));
+		float myAngle = Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(targetTransform.forward , transform.forward));
 
 		float cross = Vector3.Dot (targetTransform.forward, transform.right);
 
@@ -194,7 +193,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 				if((ds.area & (byte) areaFlags.trackArea) != 0)
 				{
 					float shipAngle;
-					shipAngle = 57.29578f * Mathf.Acos(Vector3.Dot(transform.forward, ((Fighter)target).transform.forward));
+					shipAngle = Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(transform.forward, ((Fighter)target).transform.forward));
 					return shipAngle < trackAngle;
 				}
 				return false;
@@ -252,7 +251,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 				if((ds.area & (byte) areaFlags.frontArea) != 0)
 				{
 					float shipAngle;
-					shipAngle = 57.29578f * Mathf.Acos(Vector3.Dot(transform.forward, ((Fighter)target).transform.forward));
+					shipAngle = Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(transform.forward, ((Fighter)target).transform.forward));
 					// Headings nearly opposite means the ships are closing nose to nose.
 					return shipAngle > 180 - frontEncounterAngle;
 				}
@@ -345,7 +344,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 			return (squad == null && 
 			        Time.time - lastTimeInSquad > squadDelay &&
 			        place.NbWhiteSquad < place.whiteSquadsMaxNumber &&
-			        57.29578f * Mathf.Acos(Vector3.Dot(((Fighter)_target).transform.forward, transform.forward)) < 10
+			        Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(((Fighter)_target).transform.forward, transform.forward)) < 10
 			        );
 		}
 		if(((glxAgent)_target).type == glxFamily.squad)
@@ -391,7 +390,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 	bool Join.SourceFunctions.CanSourceDo (Agent _target)
 	{
 		bool squadDefined = (squad == null);
-		bool positionOk = 57.29578f * Mathf.Acos (Vector3.Dot(_target.transform.forward, transform.forward)) < 90;
+		bool positionOk = Mathf.Rad2Deg * Mathf.Acos (Vector3.Dot(_target.transform.forward, transform.forward)) < 90;
 		return squadDefined && positionOk;
 	}
 
@@ -641,11 +640,11 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 		Vector3 localShipPos = transform.InverseTransformPoint(ship.transform.position);
 		Vector2 yzShipPos = new Vector2(localShipPos.z, localShipPos.y);
 		yzShipPos.Normalize();
-		float angleVert = 57.29578f * Mathf.Acos(Vector2.Dot(yzShipPos, new Vector2(1, 0)));
+		float angleVert = Mathf.Rad2Deg * Mathf.Acos(Vector2.Dot(yzShipPos, new Vector2(1, 0)));
 		
 		Vector2 xzShipPos = new Vector2(localShipPos.x, localShipPos.z);
 		xzShipPos.Normalize();
-		float angleHoriz = 57.29578f * Mathf.Acos(Vector2.Dot(xzShipPos, new Vector2(0, 1)));
+		float angleHoriz = Mathf.Rad2Deg * Mathf.Acos(Vector2.Dot(xzShipPos, new Vector2(0, 1)));
 		
 		if(angleHoriz < trackAreaHAngle && angleVert < trackAreaVAngle)
 		{
@@ -662,11 +661,11 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 		Vector3 localShipPos = transform.InverseTransformPoint(ship.transform.position);
 		Vector2 yzShipPos = new Vector2(localShipPos.z, localShipPos.y);
 		yzShipPos.Normalize();
-		float angleVert = 57.29578f * Mathf.Acos(Vector2.Dot(yzShipPos, -1 * Vector2.right));
+		float angleVert = Mathf.Rad2Deg * Mathf.Acos(Vector2.Dot(yzShipPos, -1 * Vector2.right));
 		
 		Vector2 xzShipPos = new Vector2(localShipPos.x, localShipPos.z);
 		xzShipPos.Normalize();
-		float angleHoriz = 57.29578f * Mathf.Acos(Vector2.Dot(xzShipPos, -1 * Vector2.up));
+		float angleHoriz = Mathf.Rad2Deg * Mathf.Acos(Vector2.Dot(xzShipPos, -1 * Vector2.up));
 		
 		if(angleHoriz < fleeAreaHAngle && angleVert < fleeAreaVAngle)
 		{
@@ -677,7 +676,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 	private bool IsInFrontArea(Fighter ship)
 	{
 		Vector3 localShipPos = transform.InverseTransformPoint(ship.transform.position);
-		float angleFromForward = 57.29578f * Mathf.Acos(Vector3.Dot(localShipPos.normalized, Vector3.forward));
+		float angleFromForward = Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(localShipPos.normalized, Vector3.forward));
 		
 		if(angleFromForward < frontAreaAngle)
 		{
@@ -710,7 +709,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 	{
 		Vector2 xyGoal = new Vector2(goal.x, goal.y);
 		xyGoal.Normalize();
-		float angleVert = 57.29578f * Mathf.Asin( Vector2.Dot( Vector2.right, xyGoal ) );
+		float angleVert = Mathf.Rad2Deg * Mathf.Asin( Vector2.Dot( Vector2.right, xyGoal ) );
 		float goalAngle;
 		// Goal is in the upper half: roll by the signed offset from straight up, but only beyond
 		// the threshold.
@@ -732,7 +731,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 		{
 			Vector2 yzGoal = new Vector2(goal.z, goal.y);
 			yzGoal.Normalize();
-			float angleHoriz = 57.29578f * Mathf.Asin( Vector2.Dot( Vector2.up, yzGoal ) );
+			float angleHoriz = Mathf.Rad2Deg * Mathf.Asin( Vector2.Dot( Vector2.up, yzGoal ) );
 			float hGoalAngle;
 			// Goal is behind us: pitch by the full amount toward it, regardless of the threshold.
 			if(Vector2.Dot( Vector2.right, yzGoal ) < 0)
@@ -758,8 +757,8 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 		Vector3 localTgtPos = transform.InverseTransformPoint(target);
 		// The angles use atan of x/z and y/z, so they are only meaningful when the target is ahead
 		// (z > 0). The check below enforces that before firing.
-		float angleVert = 57.29578f * Mathf.Atan(localTgtPos.y/localTgtPos.z);
-		float angleHoriz = 57.29578f * Mathf.Atan(localTgtPos.x/localTgtPos.z);
+		float angleVert = Mathf.Rad2Deg * Mathf.Atan(localTgtPos.y/localTgtPos.z);
+		float angleHoriz = Mathf.Rad2Deg * Mathf.Atan(localTgtPos.x/localTgtPos.z);
 		SmoothAlignOn(localTgtPos);
 		// Fire is requested within twice the firing cone. FireLaser then clamps the actual aim to
 		// the cone itself.
@@ -784,8 +783,8 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 
 	private bool IsAbleToFireOn(Vector3 target)
 	{
-		float angleVert = 57.29578f * Mathf.Atan(target.y/target.z);
-		float angleHoriz = 57.29578f * Mathf.Atan(target.x/target.z);
+		float angleVert = Mathf.Rad2Deg * Mathf.Atan(target.y/target.z);
+		float angleHoriz = Mathf.Rad2Deg * Mathf.Atan(target.x/target.z);
 		if(target.z > 0 && Mathf.Abs(angleVert) < maxVerticalFireAngle*2 &&
 		   Mathf.Abs(angleHoriz) < maxHorizontalFireAngle*2)
 		{
@@ -830,18 +829,18 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 		}
 		localTarget *= 2;
 		Vector3 reducedTarget = new Vector3(localTarget.x, localTarget.y, localTarget.z);
-		float angleVert = 57.29578f * Mathf.Atan(localTarget.y/localTarget.z);
+		float angleVert = Mathf.Rad2Deg * Mathf.Atan(localTarget.y/localTarget.z);
 
 		// Clamps the vertical aim to maxVerticalFireAngle. The offset becomes tan(angle) times
 		// forward distance, so the shot stays inside the firing cone.
 		if(Mathf.Abs(angleVert) > maxVerticalFireAngle)
 		{
-			reducedTarget.y = Mathf.Sign(angleVert) * Mathf.Tan( 0.0174532925f*maxVerticalFireAngle ) * reducedTarget.z;
+			reducedTarget.y = Mathf.Sign(angleVert) * Mathf.Tan( Mathf.Deg2Rad*maxVerticalFireAngle ) * reducedTarget.z;
 		}
-		float angleHoriz = 57.29578f * Mathf.Atan(localTarget.x/localTarget.z);
+		float angleHoriz = Mathf.Rad2Deg * Mathf.Atan(localTarget.x/localTarget.z);
 		if(Mathf.Abs(angleHoriz) > maxHorizontalFireAngle)
 		{
-			reducedTarget.x = Mathf.Sign(angleHoriz) * Mathf.Tan( 0.0174532925f*maxHorizontalFireAngle ) * reducedTarget.z;
+			reducedTarget.x = Mathf.Sign(angleHoriz) * Mathf.Tan( Mathf.Deg2Rad*maxHorizontalFireAngle ) * reducedTarget.z;
 		}
 
 		Quaternion currentRot = transform.rotation;
@@ -875,7 +874,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 		Vector3 localTargetVector = transform.InverseTransformDirection(target.up);
 		Vector2 xyTargetVector = new Vector2(localTargetVector.x, localTargetVector.y);
 		xyTargetVector.Normalize();
-		float angle = 57.29578f * Mathf.Acos(Vector2.Dot(Vector2.up, xyTargetVector));
+		float angle = Mathf.Rad2Deg * Mathf.Acos(Vector2.Dot(Vector2.up, xyTargetVector));
 		if(Mathf.Abs(angle) < 120)
 		{
 			transform.Rotate(0, 0, Mathf.Sign(Vector2.Dot(xyTargetVector, Vector2.right)) * fleeOffset * rollScale * Time.deltaTime);
@@ -908,7 +907,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 		if(toBattleV.magnitude > haloRadius * distCoeff)
 		{
 			toBattleV.Normalize();
-			float angle = 57.29578f * Mathf.Acos(Vector3.Dot(transform.forward, toBattleV));
+			float angle = Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(transform.forward, toBattleV));
 			if(angle > headToBattleAngle)
 			{
 				SmoothAlignOn(transform.InverseTransformPoint(battlePosition));

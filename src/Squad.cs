@@ -51,10 +51,10 @@ public class Squad : glxAgent, Join.TargetFunctions, Merge.SourceFunctions, GoBa
 	
 	bool Merge.SourceFunctions.CanSourceDo(Agent _target)
 	{
-		// 57.29578 converts radians to degrees, so a merge requires both squads to face within 45
-		// degrees of each other and this squad to be strictly larger.
+		// A merge requires both squads to face within 45 degrees of each other and this squad to be
+		// strictly larger.
 		return 	target == null && !IsFull() && members.Count > ((Squad)_target).members.Count && 
-				57.29578f * Mathf.Acos(Vector3.Dot(_target.transform.forward, transform.forward)) < 45f ;
+				Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(_target.transform.forward, transform.forward)) < 45f ;
 	}
 	
 	void Merge.SourceFunctions.WhatSourceDoes(Agent _target)
@@ -285,7 +285,7 @@ public class Squad : glxAgent, Join.TargetFunctions, Merge.SourceFunctions, GoBa
 			flatTarget.Normalize ();
 		// This angle is the target's sideways offset in the x/y plane; a target straight up gives
 		// 0 and one to the right gives 90.
-		float yawAngle = 57.29578f * Mathf.Asin(Vector2.Dot(Vector2.right, flatTarget));
+		float yawAngle = Mathf.Rad2Deg * Mathf.Asin(Vector2.Dot(Vector2.right, flatTarget));
 		float rollAngle = 0;
 		if (Vector2.Dot (Vector2.up, flatTarget) > 0) {
 			rollAngle = -yawAngle;
@@ -306,7 +306,7 @@ public class Squad : glxAgent, Join.TargetFunctions, Merge.SourceFunctions, GoBa
 			Vector2 flatTargetYZ = new Vector2 (goal.z, goal.y);
 			flatTargetYZ.Normalize ();
 
-			float pitchAngle = 57.29578f * Mathf.Asin(Vector2.Dot(Vector2.up, flatTargetYZ));
+			float pitchAngle = Mathf.Rad2Deg * Mathf.Asin(Vector2.Dot(Vector2.up, flatTargetYZ));
 			float correctedPitchAngle = 0 ;
 			if (Vector2.Dot (Vector2.right, flatTargetYZ) < 0) {
 				// A target behind the squad gets a pitch angle beyond ±90 so the turn continues
@@ -334,7 +334,7 @@ public class Squad : glxAgent, Join.TargetFunctions, Merge.SourceFunctions, GoBa
 		if(battleLocalPosition.magnitude > 500)
 		{
 			battleLocalPosition.Normalize();
-			float angle = 57.29578f*Mathf.Acos(Vector3.Dot(transform.forward, battleLocalPosition));
+			float angle = Mathf.Rad2Deg*Mathf.Acos(Vector3.Dot(transform.forward, battleLocalPosition));
 			//if the target is out of my angle of fire turn toward it
 			if(angle > headToBattleAngle)
 				Track(battlePosition);

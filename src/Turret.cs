@@ -144,14 +144,14 @@ public class Turret : glxAgent, Idle.Functions, Repel.SourceFunctions {
 		Vector2 uTarget = new Vector2 (targetInDefaultSpace.x, targetInDefaultSpace.z);
 				uTarget.Normalize ();
 		// This is the horizontal bearing in degrees from the default forward axis.
-		float yAngle = 57.29578f * Mathf.Asin(Vector3.Dot(Vector2.right, uTarget));
+		float yAngle = Mathf.Rad2Deg * Mathf.Asin(Vector3.Dot(Vector2.right, uTarget));
 		
 		//determine the apparent rotation of the target around x. foreshortening z and y  follow v then proj
 		Vector2 vTarget = new Vector2 (targetInDefaultSpace.z, targetInDefaultSpace.y);
 				vTarget.Normalize ();
 		// The sign is flipped so that a target above gives a negative x rotation, which tilts the
 		// turret up in Unity.
-		float xAngle = -57.29578f * Mathf.Asin(Vector3.Dot(Vector2.up, vTarget));
+		float xAngle = -Mathf.Rad2Deg * Mathf.Asin(Vector3.Dot(Vector2.up, vTarget));
 				
 		//check if the target is in the space of rotation available for the turret
 		if(yAngle < maxYRotation && yAngle > minYRotation && xAngle < maxXRotation && xAngle > minXRotation){
