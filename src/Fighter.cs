@@ -107,13 +107,13 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 	{
 		foreach(DetectedShip ds in detectedShips)
 		{
-			if((Fighter)target == ds.ship)
+			if(target == ds.ship)
 			{
 				if((ds.area & (byte) areaFlags.fleeArea) != 0)
 				{
 					float shipAngle;
 					// The dot product of unit forwards gives the angle between the two headings.
-					shipAngle = Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(transform.forward, ((Fighter)target).transform.forward));
+					shipAngle = Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(transform.forward, target.transform.forward));
 					// The pursuer is in the flee area and flying roughly the same way we are, so
 					// it is chasing us.
 					return shipAngle < fleeAngle;
@@ -128,7 +128,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 
 	void Flee.SourceFunctions.WhatSourceDoes (Agent target)
 	{
-		this.target = ((Fighter)target).transform;
+		this.target = target.transform;
 		this.state = State.fleeing;
 		GState = GizmosState.flee;
 	}
@@ -136,7 +136,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 	/** Intercept functions */
 	bool Intercept.SourceFunctions.CanSourceDo (Agent target)
 	{
-		Transform targetTransform = ((Fighter)target).transform;
+		Transform targetTransform = target.transform;
 
 		float distanceToTarget = Vector3.Distance(transform.position, targetTransform.position);
 		// Lookahead time grows linearly with distance, from minTime at zero to maxTime at
@@ -176,7 +176,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 
 	void Intercept.SourceFunctions.WhatSourceDoes (Agent target)
 	{
-		this.target = ((Fighter)target).transform;
+		this.target = target.transform;
 		this.targetSpeed = ((Fighter)target).speed;
 		this.startTime = Time.time;
 		this.state = State.intercepting;
@@ -188,12 +188,12 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 	{
 		foreach(DetectedShip ds in detectedShips)
 		{
-			if((Fighter)target == ds.ship)
+			if(target == ds.ship)
 			{
 				if((ds.area & (byte) areaFlags.trackArea) != 0)
 				{
 					float shipAngle;
-					shipAngle = Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(transform.forward, ((Fighter)target).transform.forward));
+					shipAngle = Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(transform.forward, target.transform.forward));
 					return shipAngle < trackAngle;
 				}
 				return false;
@@ -205,7 +205,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 
 	void Track.SourceFunctions.WhatSourceDoes (Agent target)
 	{
-		this.target = ((Fighter)target).transform;
+		this.target = target.transform;
 		this.state = State.tracking;
 		GState = GizmosState.track;
 	}
@@ -229,7 +229,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 		float targetSpeed = ((Fighter)target).speed;
 		// Both ships are extrapolated dodgeTime ahead. We dodge if they would end up closer than
 		// dodgeDistance.
-		Vector3 shipFuturePos = ((Fighter)target).transform.position + targetSpeed * dodgeTime * ((Fighter)target).transform.forward;
+		Vector3 shipFuturePos = target.transform.position + targetSpeed * dodgeTime * target.transform.forward;
 		Vector3 shotFuturePos = transform.position + speed * dodgeTime * transform.forward;
 
 		return (Vector3.Distance(shotFuturePos, shipFuturePos) < dodgeDistance);
@@ -237,7 +237,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 
 	void Dodge.SourceFunctions.WhatSourceDoes (Agent target)
 	{
-		this.target = ((Fighter)target).transform;
+		this.target = target.transform;
 		this.state = State.dodging;
 	}
 
@@ -246,12 +246,12 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 	{
 		foreach(DetectedShip ds in detectedShips)
 		{
-			if((Fighter)target == ds.ship)
+			if(target == ds.ship)
 			{
 				if((ds.area & (byte) areaFlags.frontArea) != 0)
 				{
 					float shipAngle;
-					shipAngle = Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(transform.forward, ((Fighter)target).transform.forward));
+					shipAngle = Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(transform.forward, target.transform.forward));
 					// Headings nearly opposite means the ships are closing nose to nose.
 					return shipAngle > 180 - frontEncounterAngle;
 				}
@@ -266,7 +266,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 	{
 		this.state = State.frontEncounter;
 		GState = GizmosState.frontEncounter;
-		this.target = ((Fighter)target).transform;
+		this.target = target.transform;
 	}
 
 	/** Die functions */
@@ -295,7 +295,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 		{
 			Transform explodingShip = (Transform) Instantiate(explodingModel, transform.position, transform.rotation);
 			// The wreck keeps our current velocity.
-			explodingShip.GetComponent<ExplosionScript>().SetInitialSpeed((float)speed * transform.forward);
+			explodingShip.GetComponent<ExplosionScript>().SetInitialSpeed(speed * transform.forward);
 			// add the trail to the exploding object
 			Transform trail = transform.Find ("trailSource");
 			if (trail != null)
@@ -344,7 +344,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 			return (squad == null && 
 			        Time.time - lastTimeInSquad > squadDelay &&
 			        place.NbWhiteSquad < place.whiteSquadsMaxNumber &&
-			        Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(((Fighter)_target).transform.forward, transform.forward)) < 10
+			        Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(_target.transform.forward, transform.forward)) < 10
 			        );
 		}
 		if(((glxAgent)_target).type == glxFamily.squad)
@@ -376,7 +376,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 	/** Follow functions */
 	bool Follow.SourceFunctions.CanSourceDo (Agent _target)
 	{
-		return (squad == (Squad)_target);
+		return (squad == _target);
 	}
 
 	void Follow.SourceFunctions.WhatSourceDoes (Agent _target)

@@ -462,11 +462,11 @@ public class MyGUI : MonoBehaviour {
             if (p4CursorSpeed < 0.5f) {
                 // Pixels per second that carry the cursor from start to end over the movie length;
                 // with 96 to 687 and 10 s that is 59.1 px/s.
-                p4CursorSpeed = ((float)(p4CursorEndPosition - p4CursorStartPosition)) / movie1.Duration;
+                p4CursorSpeed = (p4CursorEndPosition - p4CursorStartPosition) / movie1.Duration;
             }
 
             if (p5CursorSpeed < 0.5f) {
-                p5CursorSpeed = ((float)(p5CursorEndPosition - p5CursorStartPosition)) / movie2.Duration;
+                p5CursorSpeed = (p5CursorEndPosition - p5CursorStartPosition) / movie2.Duration;
             }
 
             //stop movie when needed

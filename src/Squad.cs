@@ -345,7 +345,7 @@ public class Squad : glxAgent, Join.TargetFunctions, Merge.SourceFunctions, GoBa
 	{
 		// Slots alternate sides: number 0 is the squad centre, 1 goes left and 2 right at one
 		// depth step back, 3 and 4 at two steps back.
-		float x = Mathf.Ceil((float)number/2f);
+		float x = Mathf.Ceil(number/2f);
 		float s = number%2 == 0 ? 1 : -1;//center of the squad
 		return transform.position - x*depthSpacing*u + s*x*widthSpacing*v ;
 	}
