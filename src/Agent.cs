@@ -33,9 +33,7 @@ public abstract class Agent : MonoBehaviour
 	// a method designed to be called at every cycle to evaluate the list of selectable interactions and to randomly selet and perform one of them
 	public void SelectAndPerformInteractions()
 	{
-		List<TargetInteractionPair> candidates = new List<TargetInteractionPair>();
-		
-		candidates = SelectCandidates(place.GetInteractionsFor(this));
+		List<TargetInteractionPair> candidates = SelectCandidates(place.GetInteractionsFor(this));
 		
 		Counter counter = place.GetComponent<Counter>();
 		if (counter != null) counter.IODAUpdatesCnt++;

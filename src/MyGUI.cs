@@ -497,13 +497,12 @@ public class MyGUI : MonoBehaviour {
                 int nbPages = 3;
                 float w_menu = 400;
                 float h_button = 100;
-                float w_menu2 = w_menu;
                 float h_menu = h_button * nbPages;
 
                 GUI.BeginGroup(new Rect(
-                              Screen.width / 2 - w_menu2 / 2f,
+                              Screen.width / 2 - w_menu / 2f,
                               Screen.height / 2 - h_menu / 2f,
-                              w_menu2,
+                              w_menu,
                               h_menu));
 
                 if (GUI.Button(new Rect(
