@@ -68,19 +68,19 @@ public abstract class Agent : MonoBehaviour
 		List<TargetInteractionPair> retour = new List<TargetInteractionPair>();
 		
 		foreach (Assignation a in la) {
-			Interaction language = a.GetInteraction();
+			Interaction interaction = a.GetInteraction();
 			double distance = a.GetDistance();
 			
 			// if the intereaction doesn't require a target, it is happily eval at target nul
 			Type targetFamily = a.GetTargetFamily();
 			
 			if (targetFamily == null) {
-				if (language.Eval(this, null)) retour.Add(new TargetInteractionPair(language, null));
+				if (interaction.Eval(this, null)) retour.Add(new TargetInteractionPair(interaction, null));
 			} else foreach (Agent target in detected) { // else evaluate the possibility at every potential target	
 				// Eval runs before the distance test, so interactions are evaluated even for
 				// targets out of range.
-				if (target != null && target.IsOperative() && target.GetType() == targetFamily && language.Eval(this, target) && Distance(target) <= distance)
-					retour.Add(new TargetInteractionPair(language, target));
+				if (target != null && target.IsOperative() && target.GetType() == targetFamily && interaction.Eval(this, target) && Distance(target) <= distance)
+					retour.Add(new TargetInteractionPair(interaction, target));
 			}
 		}
 		
@@ -113,10 +113,10 @@ public abstract class Agent : MonoBehaviour
 			{
 				Assignation a = (Assignation) it2.Current;
 				
-				Interaction language = a.GetInteraction();
+				Interaction interaction = a.GetInteraction();
 				
 				// Update rules are always evaluated without a target.
-				if (language.Eval(this, null)) language.Perform(this, null);
+				if (interaction.Eval(this, null)) interaction.Perform(this, null);
 			}
 		}
 	}

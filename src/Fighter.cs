@@ -389,9 +389,9 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 	/** Join functions */
 	bool Join.SourceFunctions.CanSourceDo (Agent _target)
 	{
-		bool squadDefined = (squad == null);
+		bool noSquad = (squad == null);
 		bool positionOk = Mathf.Rad2Deg * Mathf.Acos (Vector3.Dot(_target.transform.forward, transform.forward)) < 90;
-		return squadDefined && positionOk;
+		return noSquad && positionOk;
 	}
 
 	void Join.SourceFunctions.WhatSourceDoes (Agent _target)

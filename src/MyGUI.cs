@@ -410,19 +410,17 @@ public class MyGUI : MonoBehaviour {
                 logoSize * logoDefaultW,
                 logoSize * logoDefaultH), logo);
 
-            // The w_ names hold scaled heights and the h_ names scaled widths, and the labels
-            // below use them that way round, so each logo keeps its own aspect ratio.
-            float w_logoSYVEDEX = logoSYVEDEXDefaultH * logoSYVEDEXSize;
-            float h_logoSYVEDEX = logoSYVEDEXDefaultW * logoSYVEDEXSize;
-            float w_logoSOLMELIO = logoSOLMELIODefaultH * logoSOLMELIOSize;
-            float h_logoSOLMELIO = logoSOLMELIODefaultW * logoSOLMELIOSize;
-            float w_logoBRIVIRIA = logoBRIVIRIADefaultH * logoBRIVIRIASize;
-            float h_logoBRIVIRIA = logoBRIVIRIADefaultW * logoBRIVIRIASize;
+            float h_logoSYVEDEX = logoSYVEDEXDefaultH * logoSYVEDEXSize;
+            float w_logoSYVEDEX = logoSYVEDEXDefaultW * logoSYVEDEXSize;
+            float h_logoSOLMELIO = logoSOLMELIODefaultH * logoSOLMELIOSize;
+            float w_logoSOLMELIO = logoSOLMELIODefaultW * logoSOLMELIOSize;
+            float h_logoBRIVIRIA = logoBRIVIRIADefaultH * logoBRIVIRIASize;
+            float w_logoBRIVIRIA = logoBRIVIRIADefaultW * logoBRIVIRIASize;
             // Three logos side by side with logoPadding on the left, between each pair and on the
             // right: four paddings in total.
-            float w_intro2 = h_logoSYVEDEX + h_logoSOLMELIO + h_logoBRIVIRIA + logoPadding * 4;
+            float w_intro2 = w_logoSYVEDEX + w_logoSOLMELIO + w_logoBRIVIRIA + logoPadding * 4;
             // The group is as tall as the tallest logo plus the intro text band.
-            float h_intro2 = Mathf.Max(new float[] { w_logoSYVEDEX, w_logoSOLMELIO, w_logoBRIVIRIA }) + introTextHeight;
+            float h_intro2 = Mathf.Max(new float[] { h_logoSYVEDEX, h_logoSOLMELIO, h_logoBRIVIRIA }) + introTextHeight;
 
             GUI.BeginGroup(new Rect(
                 Screen.width / 2f - w_intro2 / 2f,
@@ -435,21 +433,21 @@ public class MyGUI : MonoBehaviour {
             // Each logo is vertically centred in the band below the intro text.
             GUI.Label(new Rect(
                 logoPadding,
-                introTextHeight + (h_intro2 - introTextHeight) / 2f - w_logoSYVEDEX / 2f,
-                h_logoSYVEDEX,
-                w_logoSYVEDEX), logoSYVEDEX);
+                introTextHeight + (h_intro2 - introTextHeight) / 2f - h_logoSYVEDEX / 2f,
+                w_logoSYVEDEX,
+                h_logoSYVEDEX), logoSYVEDEX);
 
             GUI.Label(new Rect(
-                logoPadding * 2 + h_logoSYVEDEX, 
-                introTextHeight + (h_intro2 - introTextHeight) / 2f - w_logoSOLMELIO / 2f,
-                h_logoSOLMELIO,
-                w_logoSOLMELIO), logoSOLMELIO);
+                logoPadding * 2 + w_logoSYVEDEX, 
+                introTextHeight + (h_intro2 - introTextHeight) / 2f - h_logoSOLMELIO / 2f,
+                w_logoSOLMELIO,
+                h_logoSOLMELIO), logoSOLMELIO);
 
             GUI.Label(new Rect(
-                logoPadding * 3 + h_logoSYVEDEX + h_logoSOLMELIO,
-                introTextHeight + (h_intro2 - introTextHeight) / 2f - w_logoBRIVIRIA / 2f,
-                h_logoBRIVIRIA, 
-                w_logoBRIVIRIA), logoBRIVIRIA);            
+                logoPadding * 3 + w_logoSYVEDEX + w_logoSOLMELIO,
+                introTextHeight + (h_intro2 - introTextHeight) / 2f - h_logoBRIVIRIA / 2f,
+                w_logoBRIVIRIA, 
+                h_logoBRIVIRIA), logoBRIVIRIA);            
 
             GUI.EndGroup();
         } else {
@@ -493,11 +491,11 @@ public class MyGUI : MonoBehaviour {
             }    
 
             if (displayMenu) {
-                // nbPages makes the group three buttons high although only two are drawn.
-                int nbPages = 3;
+                // nbButtons makes the group three buttons high although only two are drawn.
+                int nbButtons = 3;
                 float w_menu = 400;
                 float h_button = 100;
-                float h_menu = h_button * nbPages;
+                float h_menu = h_button * nbButtons;
 
                 GUI.BeginGroup(new Rect(
                               Screen.width / 2 - w_menu / 2f,

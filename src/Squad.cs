@@ -213,24 +213,24 @@ public class Squad : glxAgent, Join.TargetFunctions, Merge.SourceFunctions, GoBa
 		}
 		
 		//for each agent of the game we check that the agent is in one of this two lists.
-		Agent[] activeAgents = place.AllAgents().ToArray();
-		for(int i = 0 ; i < activeAgents.Length ; i++){
-			float distance = Vector3.SqrMagnitude(activeAgents[i].transform.position - transform.position) ;
-			if(detected.Contains(activeAgents[i])){
+		Agent[] allAgents = place.AllAgents().ToArray();
+		for(int i = 0 ; i < allAgents.Length ; i++){
+			float distance = Vector3.SqrMagnitude(allAgents[i].transform.position - transform.position) ;
+			if(detected.Contains(allAgents[i])){
 				// Agents leave detection beyond haloRadius and enter below it; at exactly
 				// haloRadius neither branch applies.
 				if(distance > Mathf.Pow (haloRadius, 2))
 				{
 					callIODA = true ;
 					readyToFire = false ;
-					hasExited(activeAgents[i]);
+					hasExited(allAgents[i]);
 				}
 			}
 			else{
 				if(distance < Mathf.Pow (haloRadius, 2))
 				{
 					callIODA = true;
-					hasDetected(activeAgents[i]);
+					hasDetected(allAgents[i]);
 				}
 			}
 		}
