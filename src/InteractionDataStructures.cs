@@ -60,8 +60,8 @@ public class MatrixBuilder
             {
                 string[] input = line.Split(";"[0]);
                 // Expected line: six ';'-separated fields. Field 0 is ignored, then come the
-                // interaction class, source type, target type, int flag and double trigger. Lines
-                // with any other field count, such as blank lines, are skipped.
+                // interaction class, source type, target type, int priority and double distance.
+                // Lines with any other field count, such as blank lines, are skipped.
                 if (input.Length == 6)
                 {
 
@@ -75,10 +75,10 @@ public class MatrixBuilder
                     Type t2 = Type.GetType(input[3]);
                     // Both numbers are parsed with the current culture. A malformed value throws
                     // and ends the whole build.
-                    int flag = Int32.Parse(input[4]);
-                    double trig = Double.Parse(input[5]);
+                    int priority = Int32.Parse(input[4]);
+                    double distance = Double.Parse(input[5]);
 
-                    Assignation a = new Assignation(i, t1, t2, flag, trig);
+                    Assignation a = new Assignation(i, t1, t2, priority, distance);
 
                     matrix.addAssignation(a);
                 }
