@@ -640,11 +640,11 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 		Vector3 localShipPos = transform.InverseTransformPoint(ship.transform.position);
 		Vector2 yzShipPos = new Vector2(localShipPos.z, localShipPos.y);
 		yzShipPos.Normalize();
-		float angleVert = Mathf.Rad2Deg * Mathf.Acos(Vector2.Dot(yzShipPos, new Vector2(1, 0)));
+		float angleVert = Mathf.Rad2Deg * Mathf.Acos(Vector2.Dot(yzShipPos, Vector2.right));
 		
 		Vector2 xzShipPos = new Vector2(localShipPos.x, localShipPos.z);
 		xzShipPos.Normalize();
-		float angleHoriz = Mathf.Rad2Deg * Mathf.Acos(Vector2.Dot(xzShipPos, new Vector2(0, 1)));
+		float angleHoriz = Mathf.Rad2Deg * Mathf.Acos(Vector2.Dot(xzShipPos, Vector2.up));
 		
 		if(angleHoriz < trackAreaHAngle && angleVert < trackAreaVAngle)
 		{
