@@ -41,17 +41,17 @@ public class Fregate : glxAgent {
 	void Shield(Vector3 coordinate, float radius)
 	{
 		//creation
-		Transform shield = GameObject.CreatePrimitive (PrimitiveType.Sphere).transform; //l'objet lumineux reprÃ©sentant la cible touchÃ©e
+		Transform shield = GameObject.CreatePrimitive (PrimitiveType.Sphere).transform; //l'objet lumineux représentant la cible touchée
 		// The primitive's own collider is removed so the shield sphere cannot collide with the
 		// frigate or incoming shots.
 		Destroy (shield.collider);
-		shield.renderer.material = (Material)Resources.Load ("SimpleShield", typeof(Material)); //ajout du matÃ©riel adÃ©quat 
-		shield.position = transform.position; //repÃ©rage initial
+		shield.renderer.material = (Material)Resources.Load ("SimpleShield", typeof(Material)); //ajout du matériel adéquat 
+		shield.position = transform.position; //repérage initial
 		// Unity's sphere primitive has diameter 1, so scaling by radius*2 matches the collider
 		// size; a radius of 50 gives a scale of 100.
 		shield.localScale *= radius*2;
 		shield.right = coordinate - shield.position;//orientation en direction de la cible
 		impacts.Enqueue (shield);
-		impactTimes.Enqueue (Time.time); //mise Ã  jour du timer 
+		impactTimes.Enqueue (Time.time); //mise à jour du timer 
 	}
 }
