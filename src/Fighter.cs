@@ -920,6 +920,7 @@ public class Fighter : glxAgent, Flee.SourceFunctions, Intercept.SourceFunctions
 		// Starts the squadDelay cooldown before a new squad can be created.
 		lastTimeInSquad = Time.time;
 		squad = null;
+		state = State.wandering;
 		callIODA = true;
 	}
 

@@ -95,6 +95,11 @@ public class SquadTests
 		Assert.False(squad.IsOperative());
 		Assert.All(fighters, f => Assert.Null(f.squad));
 		Assert.Equal(0, env.NbWhiteSquad);
+
+		// A former member hit just after the dissolution no longer follows the squad it left.
+		UnityEngine.Object.Instantiate(fighters[1].laser, fighters[1].transform.position, fighters[1].transform.rotation);
+		Game.Run(2);
+		Assert.False(fighters[1].IsOperative());
 		Game.NoErrors();
 	}
 
